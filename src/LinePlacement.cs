@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Has no members yet.
+/// </summary>
+public class LinePlacement : MonoBehaviour
+{
+}

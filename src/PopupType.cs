@@ -1,0 +1,9 @@
+/// <summary>
+/// Severity of a popup.
+/// </summary>
+public enum PopupType
+{
+    Info,
+    Warning,
+    Error,
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[CreateAssetMenu(fileName = "SFXItem", menuName = "Scriptable Objects/SFXItem")]
+public class SFXItem : ScriptableObject
+{
+    public GameObject prefab;
+}
