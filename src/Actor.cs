@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using UnityEngine.AI;
 
-public class Actor : MonoBehaviour, IPoolable
+public class Actor : MonoBehaviour, ELRITRA.PoolingSystem.IPoolable
 {
     /// <summary>
     /// Holds at most one player; it is only set through MarkAsPlayer.

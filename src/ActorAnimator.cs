@@ -116,7 +116,7 @@ public class ActorAnimator : ActorComponent
 
         // The event's int parameter is read directly as a HumanBodyBones value.
         HumanBodyBones bone = (HumanBodyBones)e.intParameter;
-        SFXOneShotters.PlayCustomSFX(audioClip, freqRand: true, skeleton[bone].position);
+        SFXOneShotters.PlayCustomSFX(audioClip, is3DSound: true, skeleton[bone].position);
     }
     public void AnimatedHit(AnimationEvent animationEvent)
     {

@@ -128,6 +128,7 @@ public class ActorFighter : ActorComponent
             ChangeAttackState(AttackState.None);
         }
 
+        isBlocking = actor.input.blockHold;
         // Block is checked before the diving early-out, but only takes effect while not diving, so
         // a dodge can never start a takedown.
         if (actor.input.blockClick && !actor.motor.isDiving)

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 /// Pool hook for a fighter's health tag; anything subscribed to onPooled runs when the pool
 /// reclaims it.
 /// </summary>
-public class ActorHealthTag : MonoBehaviour, IPoolable
+public class ActorHealthTag : MonoBehaviour, ELRITRA.PoolingSystem.IPoolable
 {
 	public Image filler;
 	public Image damage;

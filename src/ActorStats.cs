@@ -27,6 +27,22 @@ public class ActorStats : ActorComponent
 
     private void OnAbilityStackChange(AbilityData ability, int lastStack, int newStack)
     {
-
+        // Rebuilt from every ability's current stacks. RemoveAbility reports a drop to 0 before it
+        // removes the entry, so such an entry is skipped.
+        maxHealth.ClearMods();
+        foreach (var pair in actor.abilities.list)
+        {
+            int stacks = pair.Value;
+            if (stacks <= 0)
+                continue;
+            foreach (var effect in pair.Key.effects)
+            {
+                if (effect is IMaxHealthFlatMod flatMod)
+                    maxHealth.flatMods.Add(input => flatMod.ApplyFlat(input, stacks));
+                if (effect is IMaxHealthScaleMod scaleMod)
+                    maxHealth.scaleMods.Add(input => scaleMod.ApplyScale(input, stacks));
+            }
+        }
+        maxHealth.Update();
     }
 }

@@ -1,12 +1,13 @@
 using System.Collections;
 using ELRITRA.Extensions;
+using ELRITRA.PoolingSystem;
 using UnityEngine;
 
 /// <summary>
 /// A pooled outfit piece that rides the skeleton as a kinematic trigger until Drop turns it into a
 /// free rigidbody.
 /// </summary>
-public class ClothDropItem : MonoBehaviour, IPoolable
+public class ClothDropItem : MonoBehaviour, ELRITRA.PoolingSystem.IPoolable
 {
     Rigidbody m_body;
     public Rigidbody body => m_body ?? (m_body = GetComponent<Rigidbody>());

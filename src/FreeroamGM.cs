@@ -1,5 +1,6 @@
 using System.Collections;
 using ELRITRA.Extensions;
+using ELRITRA.PoolingSystem;
 using UnityEngine;
 
 public class FreeroamGM : GameModeBase

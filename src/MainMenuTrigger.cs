@@ -9,6 +9,7 @@ public class MainMenuTrigger : MonoBehaviour
     {
         GameManager.ChangeGameState(GameState.MainMenu);
         // Entering this scene forces the main menu state and view.
-        ViewManager.Show<MainMenuView>(remember: true, dontRestore: true);
+        ViewManager.Show<MainMenuView>(remember: true);
+        MusicManager.PlayMenuTheme();
     }
 }

@@ -28,12 +28,11 @@ public class MessageWindow : AnimatedPopupWindow
         buttonConfirm.onClick.AddListener(OnConfirm);
         buttonCancel.onClick.AddListener(OnCancel);
 
-        // Starts hidden, but references to the button labels are fetched after this, still in
-        // Awake.
-        gameObject.SetActive(false);
-
+        // The button labels are fetched while the object is still active, then it starts hidden.
         labelConfirm = buttonConfirm.GetComponentInChildren<Text>();
         labelCancel = buttonCancel.GetComponentInChildren<Text>();
+
+        gameObject.SetActive(false);
     }
 
     void OnConfirm()

@@ -1,5 +1,6 @@
 using System.Collections;
 using ELRITRA.Extensions;
+using ELRITRA.PoolingSystem;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.SceneManagement;

@@ -1,4 +1,5 @@
 using ELRITRA;
+using ELRITRA.PoolingSystem;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using ELRITRA.PoolingSystem;
 using UnityEngine;
 
 /// <summary>

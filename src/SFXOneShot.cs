@@ -1,11 +1,12 @@
 using System.Collections;
 using ELRITRA.Extensions;
+using ELRITRA.PoolingSystem;
 using UnityEngine;
 
 /// <summary>
 /// Pooled one-shot sound that plays a random clip at a random pitch and returns itself to the pool.
 /// </summary>
-public class SFXOneShot : MonoBehaviour, IPoolable
+public class SFXOneShot : MonoBehaviour, ELRITRA.PoolingSystem.IPoolable
 {
     public float minPitch = 0.9f;
     public float maxPitch = 1.1f;

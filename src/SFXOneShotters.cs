@@ -1,5 +1,6 @@
 using UnityEngine;
 using ELRITRA.Extensions;
+using ELRITRA.PoolingSystem;
 
 /// <summary>
 /// Scene-wide access point for pooled one-shot sound prefabs. Each Play method spawns one randomly

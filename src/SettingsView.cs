@@ -53,4 +53,18 @@ public class SettingsView : View
         sfxVolumeSlider.SetValue(initialSFXValue);
         musicVolumeSlider.SetValue(initialMusicValue);
     }
+
+    /// <summary>
+    /// Closing the open view saves the settings, then tells their listeners; the hide in Awake
+    /// closes nothing.
+    /// </summary>
+    public override void Hide(bool animate)
+    {
+        if (canvas.enabled)
+        {
+            PlayerPrefs.Save();
+            OnSettingsSaved?.Invoke();
+        }
+        base.Hide(animate);
+    }
 }

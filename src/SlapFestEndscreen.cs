@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using ELRITRA;
 using ELRITRA.Extensions;
+using ELRITRA.PoolingSystem;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
 using ELRITRA.Extensions;
+using ELRITRA.PoolingSystem;
 using static ELRITRA.Debugging;
 
 /// <summary>

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using ELRITRA.PoolingSystem;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,3 +1,4 @@
+using ELRITRA.PoolingSystem;
 using UnityEngine;
 using static ELRITRA.Debugging;
 

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using ELRITRA.Extensions;
+using ELRITRA.PoolingSystem;
 
 /// <summary>
 /// Endless wave mode: each wave's enemy count grows with the wave number, with a cap on how many
