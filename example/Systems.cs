@@ -18,8 +18,6 @@ static partial class Scenes
         var mixer = new AudioMixer { name = "Mixer" };
         foreach (var p in new[] { "sfx.volume", "music.volume" }) mixer.SetFloat(p, 0f);
         mixer.SetFloat("sfx.pitch", 1f);
-        // TODO(stub): mixer groups "SFX" and "Music" as the sources' outputAudioMixerGroup, once the
-        // stand-in has AudioMixerGroup and AudioSource.outputAudioMixerGroup.
 
         Set(Add<ObjectPooler>(root, "ObjectPooler"), "defaultCapacity", 10);
         Add<GameManager>(root, "GameManager");

@@ -53,10 +53,10 @@ namespace UnityEngine
             if (d > 1e-5f) direction = (ca - cb) / d;
             else
             {
-                // Cores cross: push A sideways, away from B's middle, or up when they share it.
+                // Cores touch: push A sideways, away from B's middle (along x when they share it).
                 Vector3 m = (a0 + a1) - (b0 + b1);
                 m.y = 0f;
-                direction = m.sqrMagnitude > 1e-8f ? m.normalized : Vector3.up;
+                direction = m.sqrMagnitude > 1e-8f ? m.normalized : Vector3.right;
             }
             return true;
         }
