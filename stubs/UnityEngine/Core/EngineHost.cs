@@ -54,7 +54,7 @@ namespace UnityEngine
 
         // These keys are held from the next frame on, until changed.
         public static void HoldKeys(params KeyCode[] keys) => HoldKeys((IEnumerable<KeyCode>)keys);
-        public static void HoldKeys(IEnumerable<KeyCode> keys) => Input.held = new HashSet<KeyCode>(keys);
+        public static void HoldKeys(IEnumerable<KeyCode> keys) => Input.Hold(keys);
 
         // The host ends: PlayerPrefs are saved.
         public static void Quit() => PlayerPrefs.Save();

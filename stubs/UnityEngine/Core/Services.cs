@@ -63,6 +63,8 @@ namespace UnityEngine
         static HashSet<KeyCode> now = new HashSet<KeyCode>(), before = new HashSet<KeyCode>();
 
         internal static void Advance() { before = now; now = new HashSet<KeyCode>(held); }
+        // Keys let go count as released before the next frame, so holding them again is a new press.
+        internal static void Hold(IEnumerable<KeyCode> keys) { held = new HashSet<KeyCode>(keys); now.IntersectWith(held); }
         internal static void Reset() { held = new HashSet<KeyCode>(); now = new HashSet<KeyCode>(); before = new HashSet<KeyCode>(); }
 
         public static bool GetKey(KeyCode key) => now.Contains(key);
