@@ -71,7 +71,7 @@ public static class Game
             var p = animator.transform.position;
             var ragdoll = animator.GetComponent<ActorRagdoll>();
             lines.Add(string.Format(CultureInfo.InvariantCulture, "[world] {0} ({1:0.0}, {2:0.0}, {3:0.0}) {4}",
-                animator.name, p.x, p.y, p.z, ragdoll != null && ragdoll.active ? "ragdoll" : state));
+                animator.name, Round(p.x), Round(p.y), Round(p.z), ragdoll != null && ragdoll.active ? "ragdoll" : state));
         }
         return lines;
     }
@@ -84,6 +84,8 @@ public static class Game
         shown = new HashSet<string>(lines);
         return changed;
     }
+
+    static double Round(float v) => Math.Round(v, 1) + 0.0;
 
     static string Path(Transform t) => t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
 }

@@ -33,6 +33,8 @@ namespace UnityEngine
         [NonSerialized] private int version;       // bumped by every switch and reset, to stop a stale update
         [NonSerialized] private bool ticking;
         [NonSerialized] private Dictionary<AnimatorState, StateMachineBehaviour[]> copies;
+        // The humanoid bones' local rest pose, taken when the animator first comes alive: blank clips hold them in it.
+        [NonSerialized] private List<(Transform bone, Vector3 position, Quaternion rotation)> rest;
 
         public RuntimeAnimatorController runtimeAnimatorController
         {
@@ -78,6 +80,13 @@ namespace UnityEngine
 
         internal override void EngineEnable()
         {
+            if (rest == null)
+            {
+                rest = new List<(Transform, Vector3, Quaternion)>();
+                foreach (HumanBodyBones b in Enum.GetValues(typeof(HumanBodyBones)))
+                    if (GetBoneTransform(b) is Transform t)
+                        rest.Add((t, t.localPosition, t.localRotation));
+            }
             ticking = true;
             live.Add(this);
             if (!hooked)
@@ -123,6 +132,8 @@ namespace UnityEngine
             var c = m_controller;
             if (c == null)
                 return;
+            foreach (var (bone, position, rotation) in rest ?? new List<(Transform, Vector3, Quaternion)>())
+                bone.SetLocalPositionAndRotation(position, rotation);
             var r = R;
             if (r.state == null)
             {
@@ -133,7 +144,7 @@ namespace UnityEngine
                 if (r != m_run)
                     return;
             }
-            string target = TakeTrigger(r, r.state.transitions) ?? TakeTrigger(r, c.anyStateTransitions);
+            string target = (r.time >= r.state.exitTime * r.state.length ? TakeTrigger(r, r.state.transitions) : null) ?? TakeTrigger(r, c.anyStateTransitions);
             var targetState = target != null ? c.Find(target) : null;
             if (targetState != null)
                 SwitchTo(targetState, 0);

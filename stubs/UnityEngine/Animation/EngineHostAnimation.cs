@@ -6,7 +6,9 @@ namespace UnityEngine
 {
     public static partial class EngineHost
     {
-        // Each live animator with the name of its current state.
-        public static List<(Animator animator, string state)> AnimatorStates() => Animator.live.Select(a => (a, a.stateName)).ToList();
+        // Each animator on an active object in a scene, enabled or not (a ragdoll's is off), with its current state.
+        public static List<(Animator animator, string state)> AnimatorStates() => Life.objects
+            .Where(g => !g.destroyed && g.activeInHierarchy && g.scene.IsValid())
+            .SelectMany(g => g.GetComponents<Animator>()).Select(a => (a, a.stateName)).ToList();
     }
 }

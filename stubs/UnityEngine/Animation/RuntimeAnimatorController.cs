@@ -40,6 +40,7 @@ namespace UnityEngine
         public string next;                        // state that follows at the end; null: loop
         public List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>(); // copied per Animator
         public Dictionary<string, string> transitions = new Dictionary<string, string>();  // trigger -> state
+        public float exitTime;                     // normalized time before which those transitions wait (Has Exit Time)
 
         public float length => clip != null && clip.length > 0 ? clip.length : 1f;
     }
