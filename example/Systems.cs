@@ -172,6 +172,7 @@ static partial class Scenes
 
         var timer = Add<GameTimer>(hud, "GameTimer");
         timer.label = timer.gameObject.AddComponent<Text>();
+        timer.label.text = "2:00";
 
         var score = Add<SlapFestScoreWidget>(hud, "ScoreWidget");
         score.scoreLabel = Label(score.gameObject, "Score", "");

@@ -710,6 +710,7 @@ public class ActorFighter : ActorComponent
         }
 
         Debug.DrawLine(attackingUpper, attakingLower, Color.red, 1.0f);
+        var killed = new List<Actor>();
         for (int i = 0; i < cnt; i++)
         {
             // Colliders under this actor's own root are skipped so a swing never hits its own
@@ -779,7 +780,9 @@ public class ActorFighter : ActorComponent
                 attackData = attackData
             });
             onHitLanded?.Invoke(act);
+            if (act.health.currentHealth <= 0) killed.Add(act);
         }
+        if (killed.Count > 1) OnMultikill?.Invoke(actor, killed.ToArray());
 
         // The dedupe lists are cleared at the end so the next hit event can strike the same
         // targets again.

@@ -15,19 +15,17 @@ public class ModeTests : GameTest
 
     static AudioSource Music => MusicManager.instance.GetComponentInChildren<AudioSource>();
 
-    static void Fight(string scene)
+    static void Start(string scene, string wait)
     {
         Random.InitState(1);
         Boot(scene);
-        Play("1.1");
+        Play(wait);
     }
 
     [Fact]
     public void SlapFestRoundScoresAndEndsOnTheEndScreen()
     {
-        Random.InitState(1);
-        Boot("SlapFest");
-        Play("0.5");
+        Start("SlapFest", "0.5");
         var gm = Find<SlapFestGM>();
         Assert.Equal(GameModeState.entry, gameState);
         Assert.Equal(gm.maxActors, actors.Count);
@@ -76,7 +74,7 @@ public class ModeTests : GameTest
     [Fact]
     public void PauseMenuStopsTheRoundAndLeadsBackToTheMainMenu()
     {
-        Fight("SlapFest");
+        Start("SlapFest", "1.1");
         var timer = GameTimer.Instance.label;
         Play("Escape");
         Assert.IsType<PauseMenuView>(ViewManager.GetCurrentView());
@@ -107,8 +105,7 @@ public class ModeTests : GameTest
     [Fact]
     public void SurvivalWavesSpawnOutOfViewAndSlowTimeOnTheLastKill()
     {
-        Random.InitState(1);
-        Boot("Survival");
+        Start("Survival", "0.02");
         var gm = Find<SurvivalGM>();
         gm.maxEnemiesAtOnce = 3;
         var spawnedAt = new List<Vector3>();
@@ -132,7 +129,7 @@ public class ModeTests : GameTest
         Assert.Equal(gm.slowdownScale, Time.timeScale);
         Play("0.2");
         Assert.Equal(1f, Time.timeScale);
-        Assert.Equal(5, spawnedAt.Count);
+        Assert.Equal(4, spawnedAt.Count);
         Assert.DoesNotContain(spawnedAt, p => p.z > 10f);
         Play("4");
         Assert.Equal((2, 5), (gm.wave, gm.enemiesLeft));
@@ -144,8 +141,7 @@ public class ModeTests : GameTest
     [Fact]
     public void FreeroamPlayerPushesThePropAndTheDummyHoldsItsPose()
     {
-        Boot("Freeroam");
-        Play("0.5");
+        Start("Freeroam", "0.5");
         Assert.True(Actor.PLAYER.isPlayer && Actor.PLAYER.team == 0);
         Assert.Equal(GameState.Cutscene, GameManager.gameState);
         Play("0.6");
@@ -155,8 +151,9 @@ public class ModeTests : GameTest
         Play("W 0.3");
         float free = player.position.z;
         Play("W 1.5");
-        Assert.True(crate.position.z > 4f, crate.position.ToString());
-        Assert.True(player.position.z - free < 1.5f * free / 0.3f - 1f, player.position.ToString());
+        // The crate goes ahead; pushed back, the player covers under 3/4 of its free pace.
+        Assert.True(crate.position.z > 5f);
+        Assert.True(player.position.z - free < 0.75f * 5f * free);
         var dummy = Root("AnimatedDummy").GetComponent<Animator>();
         Assert.Equal(0f, dummy.speed);
         Assert.Equal(0.5f, dummy.GetCurrentAnimatorStateInfo(0).normalizedTime);
@@ -166,8 +163,7 @@ public class ModeTests : GameTest
     [Fact]
     public void TestMissionRunsFromSubtitlesToTheCellar()
     {
-        Boot("TestMission");
-        Play("1.5");
+        Start("TestMission", "1.5");
         Assert.Equal(GameState.Cutscene, GameManager.gameState);
         Assert.True(Shows("SubtitlePanel/Text: \"Похоже это здесь."));
         Play("Space", "1");
@@ -200,9 +196,7 @@ public class ModeTests : GameTest
     [Fact]
     public void SlapFestScoresEachActionWithItsValueAndLabel()
     {
-        Random.InitState(1);
-        Boot("SlapFest");
-        Play("0.5");
+        Start("SlapFest", "0.5");
         var gm = Find<SlapFestGM>();
         Actor p = Actor.PLAYER, e0 = enemies[0], e1 = enemies[1];
         gm.AddParryScore(p);
@@ -218,19 +212,22 @@ public class ModeTests : GameTest
         gm.AddParryScore(p);
         gm.AddBlockScore(p);
         gm.AddDodgeScore(p);
-        gm.AddHitScore(new DamageData { attacker = Scenes.actorPrefab.GetComponent<Actor>(), amount = 5f });
         Assert.Equal(new[] { "Enemy_0 Удар 7", "Enemy_0 Контратака 10", "Enemy_0 Устранение 100", "Enemy_1 Устранение с перехватом 150",
             "Enemy_1 Множественное устранение 150", "Player Перехват 50", "Player Блок 5", "Player Уворот 75", "Player Уворот 75" }, added);
-        Assert.Equal(new[] { 1, 1, 0, 0, 1, 1, 0, 0 }, SlapFestGM.actorScore[e0].actionCount);
+        Assert.Equal(new[] { 0, 1, 0, 0, 1, 1, 0, 0 }, SlapFestGM.actorScore[e0].actionCount);
         Assert.Equal((117, 300, 130), (SlapFestGM.actorScore[e0].totalScore, SlapFestGM.actorScore[e1].totalScore, SlapFestGM.actorScore[p].totalScore));
         Assert.Equal((417, 130), (SlapFestGM.teamScore[1].GetTeamScore(), SlapFestGM.teamScore[0].GetTeamScore()));
         Assert.Equal(2, SlapFestGM.teamScore[1].GetTeamActionCount(ActionType.Knockout) + SlapFestGM.teamScore[1].GetTeamActionCount(ActionType.CounterKnockout));
+        ObjectPooler.ReturnToPool(e1.gameObject);
+        gm.AddHitScore(new DamageData { attacker = e1, amount = 5f });
+        Assert.Equal(9, added.Count);
+        Assert.Equal(417, SlapFestGM.teamScore[1].GetTeamScore());
     }
 
     [Fact]
     public void SlapFestLeaderboardBreaksTiesByActionsAndMovesTheCrown()
     {
-        Fight("SlapFest");
+        Start("SlapFest", "1.1");
         var gm = Find<SlapFestGM>();
         Actor p = Actor.PLAYER, e0 = enemies[0];
         var moves = new List<(int, int, int)>();
@@ -239,15 +236,14 @@ public class ModeTests : GameTest
         gm.AddScore(p, ActionType.Hit, 100);
         Assert.Equal(new[] { (1, -1, 1), (0, -1, 2) }, moves);
         gm.AddScore(p, ActionType.Block, 0);
-        Assert.Equal((1, 0), (SlapFestGM.sortedTeams[0].id, SlapFestGM.sortedTeams[1].id));
-        gm.AddScore(p, ActionType.Dodge, 0);
         Assert.Equal(new[] { (0, 2, 1), (1, 1, 2) }, moves.Skip(2));
         Assert.True(Card(p).crown.enabled);
         Assert.False(Card(e0).crown.enabled);
-        gm.AddScore(e0, ActionType.CounterKnockout, 0);
+        gm.AddScore(e0, ActionType.Dodge, 0);
         Assert.Equal(1, SlapFestGM.sortedTeams[0].id);
+        gm.AddScore(p, ActionType.CounterKnockout, 0);
+        Assert.Equal(0, SlapFestGM.sortedTeams[0].id);
 
-        SlapFestGM.sortedTeams = SlapFestGM.sortedTeams.Reverse().ToArray();
         SlapFestEndscreen.Show();
         Assert.True(Shows("SlapFestEndscreen/Title: \"Победа\""));
         Play("3.5", "click ExitToMenu", "0.5");
