@@ -225,6 +225,24 @@ public class ModeTests : GameTest
     }
 
     [Fact]
+    public void OneSwingKnockingOutTwoScoresAMultikill()
+    {
+        Start("SlapFest", "1.1");
+        var p = Actor.PLAYER.transform;
+        foreach (var (e, side) in new[] { (enemies[0], -0.25f), (enemies[1], 0.25f) })
+        {
+            e.transform.SetPositionAndRotation(p.position + p.forward + p.right * side, Quaternion.LookRotation(-p.forward));
+            e.health.currentHealth = 1f;
+        }
+        var added = new List<string>();
+        OnScoreAdded += (a, label, score) => added.Add($"{a.name} {label} {score}");
+        // The swing's scan holds 32 colliders: the player's own 17 bones are left out so both victims fit.
+        foreach (var bone in Actor.PLAYER.GetComponentsInChildren<CapsuleCollider>()) bone.enabled = false;
+        Play("Mouse0", "0.4");
+        Assert.Contains("Player Множественное устранение 150", added);
+    }
+
+    [Fact]
     public void SlapFestLeaderboardBreaksTiesByActionsAndMovesTheCrown()
     {
         Start("SlapFest", "1.1");
