@@ -153,6 +153,7 @@ public class ActorAnimator : ActorComponent
             hitBone = null,
             point = bipedCapsuleclosestPoint,
             playReaction = false,
+            isParryHit = true,
             attackData = attackData
         });
     }

@@ -20,6 +20,7 @@ public abstract class GameTest : IDisposable
     {
         Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", prefsFile);
         EngineHost.Reset();
+        UnityEngine.Random.InitState(1);
         foreach (var (field, value) in initial)
         {
             if (field.GetValue(null) is IList list && !(list is Array)) list.Clear();
