@@ -5,22 +5,6 @@ using Xunit;
 
 public class ActorTests : GameTest
 {
-    static Actor Player => Actor.PLAYER;
-
-    static string State(Actor a) => Screen().Last(l => l.StartsWith($"[world] {a.name} (")).Split(' ').Last();
-
-    // SlapFest in its fight: the first enemy stands 1.2 m before the player facing it, the others far off.
-    static Actor Fight()
-    {
-        Boot("SlapFest");
-        Play("1.1");
-        var p = Player.transform;
-        foreach (var e in GameModeBase.enemies) e.transform.position = p.position - p.forward * 30f;
-        var enemy = GameModeBase.enemies[0];
-        enemy.transform.SetPositionAndRotation(p.position + p.forward * 1.2f, Quaternion.LookRotation(-p.forward));
-        return enemy;
-    }
-
     [Fact]
     public void WMovesAlongCameraSteersAndDivesOnce()
     {

@@ -8,10 +8,6 @@ using Xunit;
 // Jobs 7, 8, 10 and 11 (block and dodge, parry and takedown, AI, HUD), then the rules they rest on.
 public class CombatTests : GameTest
 {
-    static Actor Player => Actor.PLAYER;
-
-    static string State(Actor a) => Screen().Last(l => l.StartsWith($"[world] {a.name} (")).Split(' ').Last();
-
     static float Dist(Actor a) => Vector3.Distance(a.transform.position, Player.transform.position);
 
     // Steps frames until done holds or max seconds pass.
@@ -19,18 +15,6 @@ public class CombatTests : GameTest
     {
         for (float t = 0f; t < max && !done(); t += 0.02f) Play("0.02");
         return done();
-    }
-
-    // The scene in its fight: the first enemy 1.2 m before the player facing it, the others far off.
-    static Actor Fight(string scene = "SlapFest", string wait = "1.1")
-    {
-        Boot(scene);
-        Play(wait);
-        var p = Player.transform;
-        foreach (var e in GameModeBase.enemies) e.transform.position = p.position - p.forward * 40f;
-        var enemy = GameModeBase.enemies[0];
-        enemy.transform.SetPositionAndRotation(p.position + p.forward * 1.2f, Quaternion.LookRotation(-p.forward));
-        return enemy;
     }
 
     [Fact]

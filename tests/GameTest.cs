@@ -56,4 +56,21 @@ public abstract class GameTest : IDisposable
     protected static bool Shows(string text) => Screen().Any(line => line.Contains(text));
 
     protected static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindAnyObjectByType<T>();
+
+    protected static Actor Player => Actor.PLAYER;
+
+    // The actor's state on the screen's [world] line.
+    protected static string State(Actor a) => Screen().Last(l => l.StartsWith($"[world] {a.name} (")).Split(' ').Last();
+
+    // The scene in its fight: the first enemy 1.2 m before the player facing it, the others far off.
+    protected static Actor Fight(string scene = "SlapFest", string wait = "1.1")
+    {
+        Boot(scene);
+        Play(wait);
+        var p = Player.transform;
+        foreach (var e in GameModeBase.enemies) e.transform.position = p.position - p.forward * 40f;
+        var enemy = GameModeBase.enemies[0];
+        enemy.transform.SetPositionAndRotation(p.position + p.forward * 1.2f, Quaternion.LookRotation(-p.forward));
+        return enemy;
+    }
 }
