@@ -3,9 +3,9 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum AnimatorUpdateMode { Normal, Fixed, UnscaledTime }
+    public enum AnimatorUpdateMode { Normal, Fixed }
 
-    public enum AvatarTarget { Root, Body, LeftFoot, RightFoot, LeftHand, RightHand }
+    public enum AvatarTarget { Root }
 
     // Unity's numbering: the body bones, then the fingers, then UpperChest.
     public enum HumanBodyBones

@@ -117,7 +117,7 @@ namespace UnityEngine
             {
                 if (!a.ticking || a.m_controller == null || (a.updateMode == AnimatorUpdateMode.Fixed) != fixedStep)
                     continue;
-                a.Update(a.updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime);
+                a.Update(Time.deltaTime);
                 if (!a.ticking)
                     continue;
                 a.gameObject.SendEngineMessage("OnAnimatorMove");

@@ -35,7 +35,6 @@ namespace UnityEngine
         Action<AsyncOperation> onDone;
         public bool isDone { get; private set; }
         public float progress { get; internal set; }
-        public bool allowSceneActivation { get; set; } = true;
         // A handler added after completion runs at once, as Unity documents.
         public event Action<AsyncOperation> completed
         {

@@ -9,8 +9,6 @@ namespace UnityEngine
 {
     public static partial class EngineHost
     {
-        static readonly List<MethodInfo> afterSceneLoad = new List<MethodInfo>();
-
         public static bool quitRequested { get; internal set; }
         // Raised by Reset so other parts of the stand-in can clear their static state.
         internal static event Action OnReset;
@@ -26,25 +24,21 @@ namespace UnityEngine
         public static void RegisterScene(string name, Action build) => SceneManager.buildList.Add((name, build));
         public static void AddResource(string path, Object asset) => Resources.table[path] = asset;
 
-        // Calls [RuntimeInitializeOnLoadMethod] statics up to BeforeSceneLoad; AfterSceneLoad ones wait for LoadFirstScene.
+        // Calls [RuntimeInitializeOnLoadMethod] statics: AfterAssembliesLoaded, then BeforeSceneLoad.
         public static void RunRuntimeInitializeMethods(Assembly assembly)
         {
             var found = assembly.GetTypes()
                 .SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 .Select(m => (m, a: m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>()))
                 .Where(x => x.a != null).ToList();
-            foreach (var phase in new[] { RuntimeInitializeLoadType.SubsystemRegistration, RuntimeInitializeLoadType.AfterAssembliesLoaded,
-                RuntimeInitializeLoadType.BeforeSplashScreen, RuntimeInitializeLoadType.BeforeSceneLoad })
+            foreach (var phase in new[] { RuntimeInitializeLoadType.AfterAssembliesLoaded, RuntimeInitializeLoadType.BeforeSceneLoad })
                 foreach (var x in found.Where(x => x.a.loadType == phase)) Call(x.m);
-            afterSceneLoad.AddRange(found.Where(x => x.a.loadType == RuntimeInitializeLoadType.AfterSceneLoad).Select(x => x.m));
         }
 
         // Loads the scene (name or build index) at once: its objects are awake and enabled; Start runs in the next Step.
         public static void LoadFirstScene(string scene)
         {
             SceneManager.LoadNow(scene);
-            foreach (var m in afterSceneLoad) Call(m);
-            afterSceneLoad.Clear();
         }
 
         public static void Boot(Assembly game, string scene) { RunRuntimeInitializeMethods(game); LoadFirstScene(scene); }
@@ -72,7 +66,6 @@ namespace UnityEngine
             PlayerPrefs.Forget();
             Cursor.lockState = CursorLockMode.None;
             quitRequested = false;
-            afterSceneLoad.Clear();
             Life.Safe(OnReset);
         }
 

@@ -19,7 +19,6 @@ namespace UnityEngine
             set { if (this is Component c && c.go is object) c.go.name = value; else m_name = value; }
         }
 
-        public int GetInstanceID() => id;
         public override string ToString() => $"{name} ({GetType().FullName})";
         public override bool Equals(object o) => ReferenceEquals(this, o);
         public override int GetHashCode() => id;
@@ -30,10 +29,6 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) => !(a == b);
 
         public static T Instantiate<T>(T original) where T : Object => Cloner.Instantiate(original, null, false, false, default, default);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => Instantiate(original, parent, false);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object =>
-            Cloner.Instantiate(original, parent, worldPositionStays, false, default, default);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Instantiate(original, position, rotation, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
             Cloner.Instantiate(original, parent, false, true, position, rotation);
 

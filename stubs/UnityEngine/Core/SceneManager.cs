@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     public struct Scene : IEquatable<Scene>
     {
@@ -15,7 +15,6 @@ namespace UnityEngine.SceneManagement
 
         public string name => Data?.name;
         public int buildIndex => Data?.index ?? -1;
-        public bool isLoaded => Data?.loaded == true && !Data.gone;
         public bool IsValid() => Data != null && !Data.gone;
         public GameObject[] GetRootGameObjects()
         {
@@ -26,8 +25,6 @@ namespace UnityEngine.SceneManagement
         public bool Equals(Scene other) => handle == other.handle;
         public override bool Equals(object o) => o is Scene s && Equals(s);
         public override int GetHashCode() => handle;
-        public static bool operator ==(Scene a, Scene b) => a.handle == b.handle;
-        public static bool operator !=(Scene a, Scene b) => a.handle != b.handle;
     }
 
     public static class SceneManager
@@ -41,7 +38,6 @@ namespace UnityEngine.SceneManagement
         static Data active, kept, building;
         internal static int prefabDepth;
 
-        public static event Action<Scene, LoadSceneMode> sceneLoaded;
         public static event Action<Scene, Scene> activeSceneChanged;
 
         internal static Data Get(int handle) => all.TryGetValue(handle, out var d) ? d : null;
@@ -63,16 +59,13 @@ namespace UnityEngine.SceneManagement
         {
             buildList.Clear(); all.Clear(); open.Clear();
             active = kept = building = null; prefabDepth = 0;
-            sceneLoaded = null; activeSceneChanged = null;
+            activeSceneChanged = null;
         }
 
         public static Scene GetActiveScene() => new Scene(Active.handle);
         public static Scene GetSceneByBuildIndex(int buildIndex) => new Scene(open.FirstOrDefault(d => d.index == buildIndex)?.handle ?? 0);
 
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) =>
-            LoadSceneAsync(buildList.FindIndex(b => b.name == sceneName), mode);
-
-        // Progress rises 0.3, 0.6, 0.9 over three frames; the next frame (with allowSceneActivation) switches scenes.
+        // Progress rises 0.3, 0.6, 0.9 over three frames; the next frame switches scenes.
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single)
         {
             if (sceneBuildIndex < 0 || sceneBuildIndex >= buildList.Count)
@@ -85,7 +78,6 @@ namespace UnityEngine.SceneManagement
             EngineLoop.jobs.Add(() =>
             {
                 if (op.progress < 0.9f) { op.progress = Math.Min(0.9f, op.progress + 0.3f); return false; }
-                if (!op.allowSceneActivation) return false;
                 Activate(d, mode);
                 op.Finish();
                 return true;
@@ -122,7 +114,6 @@ namespace UnityEngine.SceneManagement
             catch (Exception e) { Debug.LogException(e); }
             finally { building = null; Life.EndBatch(); }
             if (old != active) Life.Safe(activeSceneChanged == null ? null : () => activeSceneChanged(new Scene(old.handle), new Scene(d.handle)));
-            Life.Safe(sceneLoaded == null ? null : () => sceneLoaded(new Scene(d.handle), mode));
         }
 
         public static void MoveGameObjectToScene(GameObject go, Scene scene)

@@ -13,7 +13,6 @@ namespace UnityEngine
 
         public static float time => (float)(inFixed ? ft : t);
         public static float deltaTime => inFixed ? fixedDeltaTime : dt;
-        public static float unscaledTime => (float)ut;
         public static float unscaledDeltaTime { get; private set; }
         public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
@@ -47,13 +46,10 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z, Delete = 127,
+        Escape = 27, Space = 32,
+        A = 97, D = 100, E, F, R = 114, S, W = 119,
         UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-        F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-        RightShift = 303, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt,
-        Mouse0 = 323, Mouse1, Mouse2, Mouse3, Mouse4, Mouse5, Mouse6
+        Mouse0 = 323, Mouse1
     }
 
     // Keys are held by the host (EngineHost.HoldKeys); each frame takes a snapshot.
@@ -69,9 +65,6 @@ namespace UnityEngine
 
         public static bool GetKey(KeyCode key) => now.Contains(key);
         public static bool GetKeyDown(KeyCode key) => now.Contains(key) && !before.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => !now.Contains(key) && before.Contains(key);
-        public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
 
         public static float GetAxis(string axisName) => axisName switch
         {
@@ -101,7 +94,7 @@ namespace UnityEngine
         public static void Quit() => EngineHost.quitRequested = true;
     }
 
-    public enum CursorLockMode { None, Locked, Confined }
+    public enum CursorLockMode { None, Locked }
 
     public static class Cursor
     {

@@ -8,9 +8,6 @@ namespace UnityEngine
     {
         public float m00, m10, m20, m30, m01, m11, m21, m31, m02, m12, m22, m32, m03, m13, m23, m33;
 
-        public static Matrix4x4 zero => new Matrix4x4();
-        public static Matrix4x4 identity => new Matrix4x4 { m00 = 1, m11 = 1, m22 = 1, m33 = 1 };
-
         public float this[int row, int column]
         {
             get => this[row + column * 4];
@@ -59,45 +56,9 @@ namespace UnityEngine
             return r;
         }
 
-        public Vector3 MultiplyPoint(Vector3 p)
-        {
-            Vector3 v = MultiplyPoint3x4(p);
-            float w = m30 * p.x + m31 * p.y + m32 * p.z + m33;
-            return v / w;
-        }
-
         public Vector3 MultiplyPoint3x4(Vector3 p) => MultiplyVector(p) + new Vector3(m03, m13, m23);
 
         public Vector3 MultiplyVector(Vector3 v) => new Vector3(
             m00 * v.x + m01 * v.y + m02 * v.z, m10 * v.x + m11 * v.y + m12 * v.z, m20 * v.x + m21 * v.y + m22 * v.z);
-
-        // Gauss-Jordan with partial pivoting; a singular matrix gives the zero matrix.
-        public Matrix4x4 inverse
-        {
-            get
-            {
-                Matrix4x4 a = this, r = identity;
-                for (int c = 0; c < 4; c++)
-                {
-                    int p = c;
-                    for (int i = c + 1; i < 4; i++) if (MathF.Abs(a[i, c]) > MathF.Abs(a[p, c])) p = i;
-                    if (MathF.Abs(a[p, c]) < 1e-12f) return zero;
-                    for (int j = 0; j < 4; j++)
-                    {
-                        float t = a[c, j]; a[c, j] = a[p, j]; a[p, j] = t;
-                        t = r[c, j]; r[c, j] = r[p, j]; r[p, j] = t;
-                    }
-                    float d = a[c, c];
-                    for (int j = 0; j < 4; j++) { a[c, j] /= d; r[c, j] /= d; }
-                    for (int i = 0; i < 4; i++)
-                    {
-                        if (i == c) continue;
-                        float f = a[i, c];
-                        for (int j = 0; j < 4; j++) { a[i, j] -= f * a[c, j]; r[i, j] -= f * r[c, j]; }
-                    }
-                }
-                return r;
-            }
-        }
     }
 }

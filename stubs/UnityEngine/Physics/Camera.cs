@@ -57,8 +57,7 @@ namespace UnityEngine
 
     public struct CullingGroupEvent
     {
-        internal CullingGroupEvent(int i, bool now) { index = i; isVisible = now; }
-        public int index { get; }
+        internal CullingGroupEvent(bool now) => isVisible = now;
         public bool isVisible { get; }
     }
 
@@ -100,7 +99,7 @@ namespace UnityEngine
                 bool now = cam.Sees(spheres[i]);
                 if (now == visible[i]) continue;
                 visible[i] = now;
-                onStateChanged?.Invoke(new CullingGroupEvent(i, now));
+                onStateChanged?.Invoke(new CullingGroupEvent(now));
             }
         }
     }

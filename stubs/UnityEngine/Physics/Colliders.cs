@@ -3,9 +3,8 @@ using System;
 
 namespace UnityEngine
 {
-    public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
-    public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
-    [Flags] public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
+    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2 }
+    [Flags] public enum CollisionFlags { None = 0, Below = 4 }
     public enum RigidbodyInterpolation { None, Interpolate }
 
     public struct LayerMask
@@ -17,14 +16,6 @@ namespace UnityEngine
         public int value;
         public static implicit operator int(LayerMask m) => m.value;
         public static implicit operator LayerMask(int v) => new LayerMask { value = v };
-        public static int NameToLayer(string name) => string.IsNullOrEmpty(name) ? -1 : Array.IndexOf(names, name);
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (var n in layerNames) { int l = NameToLayer(n); if (l >= 0) mask |= 1 << l; }
-            return mask;
-        }
     }
 
     // Every collider is a capsule core here: a segment a-b (offsets from the transform's origin in its rotated,
@@ -112,7 +103,7 @@ namespace UnityEngine
                 if (Physics.ComputePenetration(this, p, t.rotation, o, o.transform.position, o.transform.rotation, out var dir, out var dist))
                 {
                     p += dir * dist;
-                    flags |= dir.y > 0.7f ? CollisionFlags.Below : dir.y < -0.7f ? CollisionFlags.Above : CollisionFlags.Sides;
+                    if (dir.y > 0.7f) flags |= CollisionFlags.Below;
                 }
             }
             World(p, t.rotation, out var a, out var b, out var r);

@@ -21,21 +21,19 @@ namespace UnityEngine
             EngineHost.OnReset += () => { colliders.Clear(); bodies.Clear(); joints.Clear(); ignored.Clear(); touching.Clear(); };
         }
 
-        public static int OverlapSphereNonAlloc(Vector3 position, float radius, Collider[] results, int layerMask = -1,
-            QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
-            Overlap(position, position, radius, results, layerMask, queryTriggerInteraction);
+        public static int OverlapSphereNonAlloc(Vector3 position, float radius, Collider[] results, int layerMask = -1) =>
+            Overlap(position, position, radius, results, layerMask);
 
-        public static int OverlapCapsuleNonAlloc(Vector3 point0, Vector3 point1, float radius, Collider[] results, int layerMask = -1,
-            QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
-            Overlap(point0, point1, radius, results, layerMask, queryTriggerInteraction);
+        public static int OverlapCapsuleNonAlloc(Vector3 point0, Vector3 point1, float radius, Collider[] results, int layerMask = -1) =>
+            Overlap(point0, point1, radius, results, layerMask);
 
-        static int Overlap(Vector3 p0, Vector3 p1, float radius, Collider[] results, int mask, QueryTriggerInteraction qti)
+        static int Overlap(Vector3 p0, Vector3 p1, float radius, Collider[] results, int mask)
         {
             int n = 0;
             foreach (var c in colliders)
             {
                 if (n == results.Length) break;
-                if ((mask & (1 << c.gameObject.layer)) == 0 || (c.isTrigger && qti == QueryTriggerInteraction.Ignore)) continue;
+                if ((mask & (1 << c.gameObject.layer)) == 0) continue;
                 c.World(out var a, out var b, out var r);
                 if (SegmentDistance(a, b, p0, p1, out _, out _) <= r + radius) results[n++] = c;
             }

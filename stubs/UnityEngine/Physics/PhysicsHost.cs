@@ -3,7 +3,7 @@ namespace UnityEngine
 {
     public static partial class EngineHost
     {
-        // Names a layer (slots 8-31 are the project's own) for LayerMask.NameToLayer and GetMask.
+        // Names a layer (slots 8-31 are the project's own) in LayerMask.names.
         public static void SetLayerName(int layer, string name) => LayerMask.names[layer] = name;
     }
 }

@@ -70,7 +70,6 @@ namespace UnityEngine
         Vector3 DeltaV(Vector3 f, ForceMode mode) => mode switch
         {
             ForceMode.Force => f * Time.fixedDeltaTime / mass,
-            ForceMode.Acceleration => f * Time.fixedDeltaTime,
             ForceMode.Impulse => f / mass,
             _ => f,
         };

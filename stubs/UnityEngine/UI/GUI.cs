@@ -23,7 +23,7 @@ namespace UnityEngine
 
     public sealed class GUISkin : ScriptableObject
     {
-        public GUIStyle label { get; set; } = new GUIStyle { name = "label" };
+        public GUIStyle label { get; } = new GUIStyle { name = "label" };
     }
 
     [Serializable]

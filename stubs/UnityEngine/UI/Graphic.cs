@@ -21,7 +21,7 @@ namespace UnityEngine.UI
         internal const int DefaultFontSize = 14;
 
         public string text { get; set; } = "";
-        public int fontSize { get; set; } = DefaultFontSize;
+        public int fontSize { get; } = DefaultFontSize;
         public float preferredWidth => Measure(text, fontSize).x;
         public float preferredHeight => Measure(text, fontSize).y;
 

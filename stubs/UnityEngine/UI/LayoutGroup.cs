@@ -9,7 +9,7 @@ namespace UnityEngine.UI
 
         static LayoutGroup() { EngineLoop.AfterLateUpdate += LayoutAll; EngineHost.OnReset += live.Clear; }
 
-        public RectOffset padding { get; set; } = new RectOffset();
+        public RectOffset padding { get; } = new RectOffset();
 
         public virtual void CalculateLayoutInputHorizontal() { }
         public abstract void CalculateLayoutInputVertical();
@@ -36,12 +36,6 @@ namespace UnityEngine.UI
     [System.Serializable]
     public class RectOffset
     {
-        public int left { get; set; }
-        public int right { get; set; }
-        public int top { get; set; }
-        public int bottom { get; set; }
-
-        public RectOffset() { }
-        public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
+        public int top { get; }
     }
 }
