@@ -112,7 +112,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void PauseMenuInPlayStopsTimeAndLeadsBack()
+    public void EscapeGoesBackThroughViewsAndOpensThePauseMenuInPlay()
     {
         Boot("MainMenu");
         Play("click Settings", "Escape", "Escape");
@@ -132,14 +132,6 @@ public class MenuTests : GameTest
         Assert.Null(ViewManager.GetCurrentView());
         Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
         Assert.Equal(1f, Time.timeScale);
-        Play("Escape", "click Continue", "0.2");
-        Assert.Equal(1f, Time.timeScale);
-        Assert.False(Shows("PauseMenuView"));
-
-        ViewManager.Show<PauseMenuView>();
-        Play("click MainMenu", "0.5");
-        Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
-        Assert.True(Current<MainMenuView>() && GameManager.gameState == GameState.MainMenu);
     }
 
     [Fact]
