@@ -54,6 +54,8 @@ public class ActorHealth : ActorComponent
         }
         else
         {
+            // Overkill is trimmed so the reported damage equals the health actually lost.
+            damage.amount = currentHealth;
             onKilled?.Invoke(damage);
         }
 
@@ -86,8 +88,6 @@ public class ActorHealth : ActorComponent
     public override void OnKilled(DamageData damage)
     {
         base.OnKilled(damage);
-        // Overkill is trimmed so the reported damage equals the health actually lost.
-        damage.amount = currentHealth;
         currentHealth = 0f;
         SFXOneShotters.PlayDeathSFX(shouter ? shouter.transform.position : transform.position,
             shouter?.transform);

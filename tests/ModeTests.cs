@@ -225,7 +225,7 @@ public class ModeTests : GameTest
     }
 
     [Fact]
-    public void OneSwingKnockingOutTwoScoresAMultikill()
+    public void OneSwingKnockingOutTwoScoresAMultikillAndOnlyTheHealthLost()
     {
         Start("SlapFest", "1.1");
         var p = Actor.PLAYER.transform;
@@ -240,6 +240,8 @@ public class ModeTests : GameTest
         foreach (var bone in Actor.PLAYER.GetComponentsInChildren<CapsuleCollider>()) bone.enabled = false;
         Play("Mouse0", "0.4");
         Assert.Contains("Player Множественное устранение 150", added);
+        // A knockout blow reports only the health it took.
+        Assert.Equal(2, added.Count(l => l == "Player Удар 1"));
     }
 
     [Fact]
