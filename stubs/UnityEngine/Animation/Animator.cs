@@ -42,7 +42,7 @@ namespace UnityEngine
             set { m_controller = value; ResetRun(); }
         }
 
-        internal string stateName => m_run?.state?.name;
+        internal string stateName => (m_run?.state ?? m_controller?.Default)?.name;
         public float speed { get; set; } = 1f;
         public AnimatorUpdateMode updateMode { get; set; }
 
