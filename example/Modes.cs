@@ -79,10 +79,11 @@ static partial class Scenes
         return trigger;
     }
 
-    // A door, kinematic while locked, and its lock half a unit to the right and in front, at hip height.
+    // A door on the Prop layer, kinematic while locked, and its lock half a unit to the right and in front, at hip height.
     static Door LockedDoor(string name, float x, float z)
     {
         var go = Point(name, x, z, 0f).gameObject;
+        go.layer = propLayer;
         go.AddComponent<Rigidbody>().isKinematic = true;
         var shape = go.AddComponent<CapsuleCollider>();
         shape.center = new Vector3(0f, 1f, 0f);

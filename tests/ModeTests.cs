@@ -183,11 +183,17 @@ public class ModeTests : GameTest
         Assert.True(Shows("MissionTab/Objective: \"Откройте дверь в подвал\""));
         var door = mission.cellarDoor.GetComponent<Rigidbody>();
         Assert.True(door.isKinematic);
-        Play("W 0.5", "E");
+        // The locked door holds the player back.
+        Play("W 0.5", "W 1.5");
+        Assert.True(Player.transform.position.z < 6f);
+        Assert.False(mission.cellarDoorTrigger.entered);
+        Play("E");
         Assert.False(door.isKinematic);
         Assert.False(Root("CellarDoorLock").activeSelf);
 
-        Play("W 0.8", "1");
+        // Unlocked, the door is pushed aside.
+        Play("W 1.5", "1");
+        Assert.NotEqual(new Vector3(0f, 0f, 6f), door.transform.position);
         Assert.True(mission.cellarDoorTrigger.entered);
         Assert.Equal(GameState.Cutscene, GameManager.gameState);
         Assert.True(Shows("SubtitlePanel/Text: \"Все на месте."));
