@@ -34,6 +34,7 @@ public class AbilityEffect
 
 }
 
+[Serializable]
 public class MaxHealthEnchanceAbility : AbilityEffect, IMaxHealthFlatMod
 {
     public float amount;

@@ -226,13 +226,14 @@ public class ActorFighter : ActorComponent
         var clips = victim.anim.animator.GetCurrentAnimatorClipInfo(0);
 
         // With no clip on the current state, the next state's clip is tried. If there is none
-        // there either, the takedown is dropped, but the ignore pairs added above stay in place.
+        // there either, the takedown is dropped and the ignore pair added above is removed.
         if (clips == null || clips.Length == 0)
         {
             currentState = victim.anim.animator.GetNextAnimatorStateInfo(0);
             clips = victim.anim.animator.GetNextAnimatorClipInfo(0);
             if (clips == null || clips.Length == 0)
             {
+                ActorMotor.RemoveIgnorePair(actor);
                 return;
             }
         }
@@ -323,7 +324,7 @@ public class ActorFighter : ActorComponent
         CancelAttack();
 
         // reset attack telegraph for entering actors
-        for (int i = 0; i < currentAttackers.Count; i++)
+        for (int i = currentAttackers.Count - 1; i >= 0; i--)
         {
             StopAttackTelegraph(currentAttackers[i]);
         }

@@ -67,12 +67,12 @@ public class ActorHealth : ActorComponent
 
     private void Update()
     {
-        if (!actor.isPlayer)
+        if (!actor.isPlayer || currentHealth <= 0f)
         {
             return;
         }
 
-        // recover health after recoveryDelay
+        // recover health after recoveryDelay, while alive
         if (lastHit + recoveryDelay < Time.time && currentHealth < maxHealth)
         {
             currentHealth = Mathf.MoveTowards(currentHealth, maxHealth, Time.deltaTime * recoveryRate);

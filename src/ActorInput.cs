@@ -121,8 +121,12 @@ public class ActorInput : ActorComponent
         aimInput = Vector3.zero;
         punchHold = false;
         punchClick = false;
+        kickHold = false;
+        kickClick = false;
         blockHold = false;
         blockClick = false;
+        interactHold = false;
+        interactClick = false;
         dive = false;
     }
 
@@ -132,7 +136,11 @@ public class ActorInput : ActorComponent
         moveInput = Vector3.zero;
         punchHold = false;
         punchClick = false;
+        kickHold = false;
+        kickClick = false;
         blockHold = false;
         blockClick = false;
+        interactHold = false;
+        interactClick = false;
     }
 }

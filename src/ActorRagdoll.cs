@@ -202,7 +202,7 @@ public class ActorRagdoll : ActorComponent
                 // away gives 0.6.
                 float factor = 1f - Mathf.Clamp01((distance / 10));
 
-                bones[i].body.AddForceAtPosition(damage.direction * factor * damage.attackData.hitForce, damage.point, ForceMode.Impulse);
+                bones[i].body.AddForceAtPosition(damage.direction * factor * (damage.attackData?.hitForce ?? 0f), damage.point, ForceMode.Impulse);
             }
 
             // The takedown victim is the one put into ragdoll, not this actor.

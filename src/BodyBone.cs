@@ -107,8 +107,8 @@ public class BodyBone : ActorComponent
         Vector3 eulerVelocity = RotationDelta(lastRotation, transform.rotation).eulerAngles;
         // Maps euler angles from 0..360 to -180..180, e.g. 350 becomes -10.
         for (int i = 0; i < 3; i++)  if (eulerVelocity[i] > 180) eulerVelocity[i] = eulerVelocity[i] - 360.0f;
-        // This is the rotation delta in degrees, not divided by dt.
-        angularVelocity = eulerVelocity;
+        // The world rotation delta in degrees, as radians per second.
+        angularVelocity = eulerVelocity * Mathf.Deg2Rad / dt;
 
         lastRotation = transform.rotation;
     }
@@ -187,6 +187,6 @@ public class BodyBone : ActorComponent
 
     private Quaternion RotationDelta(Quaternion from, Quaternion to)
     {
-        return Quaternion.Inverse(from) * to;
+        return to * Quaternion.Inverse(from);
     }
 }

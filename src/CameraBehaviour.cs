@@ -94,8 +94,8 @@ public class CameraBehaviour : MonoBehaviour
     /// Scales from the stored maxima, so repeated saves never compound.
     /// </summary>
     void OnSettingsSaved() {
-        hitImpulse.ImpulseDefinition.AmplitudeGain = maxHitImpulseGain * PlayerPrefs.GetFloat(SettingsView.KEY_CAMSHAKE, 1);
-        knockoutImpulse.ImpulseDefinition.AmplitudeGain = maxKnockImpulseGain * PlayerPrefs.GetFloat(SettingsView.KEY_CAMSHAKE, 1);
+        hitImpulseListener.Gain = maxHitImpulseGain * PlayerPrefs.GetFloat(SettingsView.KEY_CAMSHAKE, 1);
+        knockoutImpulseListener.Gain = maxKnockImpulseGain * PlayerPrefs.GetFloat(SettingsView.KEY_CAMSHAKE, 1);
     }
 
     /// <summary>

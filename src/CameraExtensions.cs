@@ -4,8 +4,7 @@ public static class CameraExtensions
 {
     static Camera mainCached;
     /// <summary>
-    /// The camera is looked up once and reused; the ?? check does not see a destroyed camera, which
-    /// still compares as non-null in C#.
+    /// The camera is looked up once and reused until it is destroyed, then looked up again.
     /// </summary>
-    public static Camera main => mainCached ?? (mainCached = Camera.main);
+    public static Camera main => mainCached ? mainCached : (mainCached = Camera.main);
 }

@@ -8,7 +8,7 @@ public class ColorSchemeManager : MonoBehaviour
     /// <summary>
     /// Falls back to a default-valued scheme when no manager exists or it has no scheme set.
     /// </summary>
-    public static ColorScheme scheme => instance?.currentSceme ?? fallback;
+    public static ColorScheme scheme => instance?.currentSceme ?? (fallback ??= ScriptableObject.CreateInstance<ColorScheme>());
     public static Action OnSchemeChanged;
 
     public ColorScheme currentSceme;

@@ -44,8 +44,9 @@ public class FloatSliderElement : MonoBehaviour
 
 	public void SetValue(float value)
 	{
-		slider.value = value;
-		OnSliderValueChange(value);
+		// Set without the slider's event, so the handler runs once, with the clamped value.
+		slider.SetValueWithoutNotify(value);
+		OnSliderValueChange(slider.value);
 	}
 
 	void OnSliderValueChange(float value)

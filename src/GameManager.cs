@@ -13,6 +13,10 @@ public class GameManager : MonoBehaviour
         ViewManager.onViewChanged += OnViewChanged;
     }
 
+    void OnDestroy() {
+        ViewManager.onViewChanged -= OnViewChanged;
+    }
+
     /// <summary>
     /// Any open view pauses play and no view resumes it. This applies only in the Game or Cutscene
     /// states.

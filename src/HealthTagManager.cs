@@ -59,6 +59,8 @@ public class HealthTagManager : MonoBehaviour
 		{
 			tracker.Update();
 		}
+		// Trackers of actors destroyed without a kill or pool event were released in Update.
+		trackers.RemoveAll(tracker => tracker.actor == null);
 	}
 
 	#region Actors tracking
@@ -174,7 +176,10 @@ public class HealthTagManager : MonoBehaviour
 		public void Update()
 		{
 			if(actor == null)
+			{
 				Release();
+				return;
+			}
 
 			UpdatePosition();
 

@@ -125,6 +125,10 @@ public class MessageWindow : AnimatedPopupWindow
         {
             StartCoroutine(ShowAnimation(fadeDuration));
         }
+        else
+        {
+            canvasGroup.alpha = 1f;
+        }
 
         // Callbacks are stored last, overwriting those of a popup still on screen.
         this.confirmAction = confirmAction;

@@ -19,6 +19,7 @@ public class MusicManager : MonoBehaviour
     public AudioClip[] fightThemes;
 
     AudioSource currentSource;
+    Coroutine volumeFade;
 
     float pitchValue = 1;
 
@@ -85,6 +86,11 @@ public class MusicManager : MonoBehaviour
     {
         if(currentSource != null)
         {            
+            // A volume change still under way on this source gives way to the fade-out.
+            if (volumeFade != null)
+            {
+                StopCoroutine(volumeFade);
+            }
             StartCoroutine(FadeSource(currentSource, 0));
         }
         // Cleared right away so a new track can start while the old one is still fading.
@@ -95,7 +101,11 @@ public class MusicManager : MonoBehaviour
     {
         if (currentSource != null)
         {
-            StartCoroutine(FadeSource(currentSource, volume));
+            if (volumeFade != null)
+            {
+                StopCoroutine(volumeFade);
+            }
+            volumeFade = StartCoroutine(FadeSource(currentSource, volume));
         }
     }
 

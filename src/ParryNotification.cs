@@ -63,6 +63,7 @@ public class ParryNotification : MonoBehaviour
         }
 
         canvasGroup.alpha = 0f;
+        targetAlpha = 0f;
     }
 
     void OnStartedAttack(string name)

@@ -39,11 +39,11 @@ public class ParryWidget : MonoBehaviour
     }
 
     /// <summary>
-    /// Retargets on every marking event, whether isPlayer is true or false.
+    /// Follows the newly marked player; an unmarked one is only let go.
     /// </summary>
     void OnActorMarkedAsPlayer(Actor actor, bool isPlayer)
     {
-        AssignWidgetTarget(actor);
+        AssignWidgetTarget(isPlayer ? actor : null);
     }
 
     void AssignWidgetTarget(Actor actor)
@@ -54,7 +54,15 @@ public class ParryWidget : MonoBehaviour
             player.fighter.onActorRemovedFromAttackers -= OnActorRemovedFromAttackers;
         }
 
-        // A null actor only unsubscribes; the previous player reference is kept.
+        // Hints of the attackers followed so far are put back in the queue.
+        foreach (var notification in notifications.Values)
+        {
+            notification.AssignTarget(null);
+            inactive.Enqueue(notification);
+        }
+        notifications.Clear();
+
+        // A null actor subscribes to nothing; the previous player reference is kept.
         if (actor != null)
         {
             player = actor;

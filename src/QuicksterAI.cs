@@ -130,8 +130,9 @@ public class QuicksterAI : SimpleAI
 
         agent.enabled = !actor.isPlayer;
 
-        // Respawn clears the hit count but leaves burstActivated as it was.
+        // Respawn clears the hit count and ends any burst.
         hitsReceived = 0;
+        burstActivated = false;
     }
 
     public override void OnMarkedAsPlayer(bool isPlayer)

@@ -103,9 +103,9 @@ public class SlapFestEndscreen : MonoBehaviour
         }
 
         // The first sorted team is the winner; team id 0 is treated as the local side, so victory
-        // shows only when it leads.
-        titleLabel.color = SlapFestGM.sortedTeams[0].id == 0 ? ColorSchemeManager.scheme.ally : ColorSchemeManager.scheme.enemy;
-        titleLabel.text = SlapFestGM.sortedTeams[0].id == 0 ? "Победа" : "Поражение";
+        // shows only when it leads, and a round where nobody scored is lost.
+        titleLabel.color = SlapFestGM.sortedTeams.Length > 0 && SlapFestGM.sortedTeams[0].id == 0 ? ColorSchemeManager.scheme.ally : ColorSchemeManager.scheme.enemy;
+        titleLabel.text = SlapFestGM.sortedTeams.Length > 0 && SlapFestGM.sortedTeams[0].id == 0 ? "Победа" : "Поражение";
 
         StartCoroutine(ShowAnimation());
     }

@@ -167,7 +167,7 @@ public class SlapFestGM : GameModeBase, IRoundTimer
         SlapFestEndscreen.Show();
 
         // Play SFX
-        SFXOneShotters.PlayCustomSFX(sortedTeams[0].id == 0 ? winSFX.GetRandom() : loseSFX.GetRandom(), false, Camera.main.transform.position, null);
+        SFXOneShotters.PlayCustomSFX(sortedTeams.Length > 0 && sortedTeams[0].id == 0 ? winSFX.GetRandom() : loseSFX.GetRandom(), false, Camera.main.transform.position, null);
     }
     /// <summary>
     /// Slot 0 always becomes the player on team 0; all other slots become AI enemies on team 1.

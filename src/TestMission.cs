@@ -45,14 +45,14 @@ public class TestMission : MonoBehaviour
         // Talk to player near first key
 
         yield return SubtitlePanel.Show(ColorSchemeManager.scheme.accent, "Саня", "Похоже это здесь. Надо бы найти кассу, вроде там лежит ключ.", true);
-        // Holds the subtitle until Space is pressed; a held key advances immediately.
-        while (!Input.GetKey(KeyCode.Space))
+        // Holds the subtitle until Space is pressed anew; a key still held does not advance it.
+        while (!Input.GetKeyDown(KeyCode.Space))
         {
             yield return null;
         }
 
         yield return SubtitlePanel.Show(ColorSchemeManager.scheme.accent, "Саня", "Надеюсь еще никто его не стыбзил.", true);
-        while (!Input.GetKey(KeyCode.Space))
+        while (!Input.GetKeyDown(KeyCode.Space))
         {
             yield return null;
         }

@@ -14,6 +14,8 @@ public class TimeManager : MonoBehaviour
 
     public static float currentScale = 1f;
 
+    Coroutine scaleProcess;
+
     //Private methods
 
 
@@ -40,9 +42,14 @@ public class TimeManager : MonoBehaviour
             throw new System.NullReferenceException("TimeManager not instanced");
         }
 
-        // Each call starts its own reset timer; overlapping calls reset to 1 at the first expiry.
+        // Each call replaces the reset timer of the one before, so scale returns to 1 when the last
+        // change ends.
         UpdateScale(targetScale);
-        Instance.StartCoroutine(Instance.ChangeScaleProcess(duration));
+        if (Instance.scaleProcess != null)
+        {
+            Instance.StopCoroutine(Instance.scaleProcess);
+        }
+        Instance.scaleProcess = Instance.StartCoroutine(Instance.ChangeScaleProcess(duration));
     }
     public static void UpdateScale(float scale)
     {

@@ -26,8 +26,7 @@ public class WaitingWindow : AnimatedPopupWindow
 
 	void ShowInternal(string header, string info, float fadeDuration = 0)
 	{
-		// Starts transparent; with no fade duration it stays at alpha 0 unless something else
-		// raises it.
+		// Starts transparent and fades in; with no fade duration it shows at once.
 		canvasGroup.alpha = 0;
 		gameObject.SetActive(true);
 		labelHeader.text = header;
@@ -35,6 +34,8 @@ public class WaitingWindow : AnimatedPopupWindow
 
 		if(fadeDuration > 0)
 			StartCoroutine(ShowAnimation(fadeDuration));
+		else
+			canvasGroup.alpha = 1;
 	}
 
 	public static void Hide(float fadeDuration = 0)

@@ -103,8 +103,6 @@ public class CombatTests : GameTest
         Assert.True(attacks[0].time > ai.attackDelay && attacks[0].dist < ai.engageDistance);
         Assert.True(attacks[1].time - attacks[0].time >= ai.attackDelay);
 
-        // The player's recovery would bring it back after recoveryDelay.
-        Player.health.recoveryDelay = 60f;
         Player.health.ApplyDamage(new DamageData { attacker = enemy, amount = 1000f });
         Play("0.1");
         Assert.All(GameModeBase.enemies, e => Assert.Equal(1.65f, e.agent.speed));
@@ -156,6 +154,52 @@ public class CombatTests : GameTest
         var pulse = status.healthBackground.color;
         Play("0.5");
         Assert.NotEqual(pulse, status.healthBackground.color);
+    }
+
+    [Fact]
+    public void DeathDropsEveryAttackerAndTheDeadPlayerDoesNotRecover()
+    {
+        var enemy = Fight();
+        var other = GameModeBase.enemies[1];
+        Player.fighter.StartAttackTelegraph(enemy);
+        Player.fighter.StartAttackTelegraph(other);
+        var removed = new List<Actor>();
+        Player.fighter.onActorRemovedFromAttackers += removed.Add;
+        Player.health.ApplyDamage(new DamageData { attacker = enemy, amount = 1000f });
+        Assert.Empty(Player.fighter.currentAttackers);
+        Assert.Equal(new[] { enemy, other }, removed.OrderBy(a => a.name));
+        Play("3");
+        Assert.Equal(0f, Player.health.currentHealth);
+        Assert.Equal("ragdoll", State(Player));
+    }
+
+    [Fact]
+    public void ParryHintsFollowOnlyTheMarkedPlayerAndShowOnlyParryableSwings()
+    {
+        var enemy = Fight();
+        var other = GameModeBase.enemies[1];
+        var old = Player;
+        Assert.True(Until(() => old.fighter.currentAttackers.Contains(enemy)));
+        Play("0.1");
+        var hint = Find<ParryNotification>();
+        var alpha = hint.GetComponent<CanvasGroup>();
+        // The attacker drops out mid-swing; its hint, reused for an attacker with no swing, stays clear.
+        old.fighter.StopAttackTelegraph(enemy);
+        old.fighter.StartAttackTelegraph(other);
+        Assert.True(hint.gameObject.activeSelf);
+        Play("0.3");
+        Assert.True(alpha.alpha < 0.01f);
+
+        // Unmarked, the old player's attackers bring no hints.
+        Actor.MarkAsPlayer(null);
+        Assert.False(hint.gameObject.activeSelf);
+        old.fighter.StopAttackTelegraph(other);
+        old.fighter.StartAttackTelegraph(other);
+        Assert.False(hint.gameObject.activeSelf);
+        Actor.MarkAsPlayer(old);
+        old.fighter.StopAttackTelegraph(other);
+        old.fighter.StartAttackTelegraph(other);
+        Assert.True(hint.gameObject.activeSelf);
     }
 
     [Fact]

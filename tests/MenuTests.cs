@@ -80,7 +80,8 @@ public class MenuTests : GameTest
         Assert.True(Current<MainMenuView>() && Shows("MainMenuView/Start") && !Shows("SettingsView"));
         Assert.Contains("settings.audio.music\tfloat\t0.75", File.ReadAllLines(prefsFile));
         Assert.Equal(0.5f, GameplayScreen.instance.GetComponent<CinemachineExternalImpulseListener>().Gain);
-        Assert.Equal(0.25f, CameraBehaviour.instance.hitImpulse.ImpulseDefinition.AmplitudeGain);
+        Assert.Equal(0.25f, CameraBehaviour.instance.hitImpulseListener.Gain);
+        Assert.Equal(0.25f, CameraBehaviour.instance.knockoutImpulseListener.Gain);
     }
 
     [Fact]

@@ -69,6 +69,8 @@ public class ModeTests : GameTest
         Assert.Empty(SlapFestGM.sortedTeams);
         Assert.All(SlapFestGM.actorScore.Values, s => Assert.Equal(0, s.totalScore));
         Assert.False(Shows("SlapFestEndscreen"));
+        // The old round's actors went with their scene; their health tags went with them.
+        Assert.Equal(actors.OrderBy(a => a.name), Find<HealthTagManager>().trackers.Select(t => t.actor).OrderBy(a => a.name));
     }
 
     [Fact]
@@ -166,7 +168,8 @@ public class ModeTests : GameTest
         Start("TestMission", "1.5");
         Assert.Equal(GameState.Cutscene, GameManager.gameState);
         Assert.True(Shows("SubtitlePanel/Text: \"Похоже это здесь."));
-        Play("Space", "1");
+        // Space held on from the first line does not dismiss the second.
+        Play("Space 1", "1");
         Assert.True(Shows("SubtitlePanel/Text: \"Надеюсь еще никто его не стыбзил.\""));
         Play("Space", "1");
         Assert.True(Shows("MissionTab/Objective: \"Зайдите в здание и найдите ключ\""));

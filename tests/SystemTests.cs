@@ -119,8 +119,12 @@ public class SystemTests : GameTest
         Play("0.5");
         Assert.Equal(0.25f, fight.volume);
 
+        // A volume change still under way gives way to the fade-out.
+        MusicManager.ChangeVolume(1f);
         MusicManager.PlayMenuTheme();
         Assert.Same(menu, Players().Single(s => s != fight));
+        Play("0.4");
+        Assert.Equal(Pool, fight.transform.parent);
 
         var mixer = MusicManager.instance.audioMixer;
         Time.timeScale = 0.5f;
@@ -213,6 +217,8 @@ public class SystemTests : GameTest
         Boot("MainMenu");
         var group = WaitingWindow.instance.GetComponent<CanvasGroup>();
         Time.timeScale = 0f;
+        WaitingWindow.Show("Подождите", "Идёт загрузка");
+        Assert.Equal(1f, group.alpha);
         WaitingWindow.Show("Подождите", "Идёт загрузка", 0.5f);
         Assert.True(Shows("WaitingWindow/Header: \"Подождите\""));
         Assert.True(Shows("WaitingWindow/Info: \"Идёт загрузка\""));
@@ -228,6 +234,7 @@ public class SystemTests : GameTest
 
         int confirmed = 0;
         MessageWindow.Show("Ошибка", "Нет сети", "Ок", () => confirmed++);
+        Assert.Equal(1f, MessageWindow.instance.GetComponent<CanvasGroup>().alpha);
         Assert.False(Shows("MessageWindow/Cancel"));
         Play("click Confirm");
         Assert.Equal(1, confirmed);
@@ -270,6 +277,8 @@ public class SystemTests : GameTest
         Play("0.02");
         Assert.True(spare == null);
         Assert.True(other == null);
+        ObjectPooler.PoolEverything();
+        Assert.True(ObjectPooler.GetFromPool(prefab) != null);
     }
 
     [Fact]
@@ -296,7 +305,7 @@ public class SystemTests : GameTest
     }
 
     [Fact]
-    public void TimeManagerRestoresScaleOneAtTheFirstExpiryAndNeedsAnInstance()
+    public void TimeManagerRestoresScaleOneWhenTheLastChangeEndsAndNeedsAnInstance()
     {
         Assert.Throws<System.NullReferenceException>(() => TimeManager.ChangeScale(0.5f, 1f));
         TimeManager.UpdateScale(0.5f);
@@ -306,12 +315,15 @@ public class SystemTests : GameTest
         TimeManager.ChangeScale(0.5f, 0.5f);
         TimeManager.ChangeScale(0.1f, 2f);
         Play("0.52");
+        Assert.Equal(0.1f, Time.timeScale);
+        Play("1.5");
         Assert.Equal(1f, Time.timeScale);
     }
 
     [Fact]
     public void ColorSchemeSwitchesTellsListenersAndFallsBackToDefaults()
     {
+        Assert.Equal(Color.green, ColorSchemeManager.scheme.ally);
         Boot("MainMenu");
         Assert.Equal("ColorScheme", ColorSchemeManager.scheme.name);
         int told = 0;

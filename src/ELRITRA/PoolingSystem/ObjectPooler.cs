@@ -31,6 +31,7 @@ namespace ELRITRA.PoolingSystem
         {
             instance = null;
             pool = new();
+            activeObjects.Clear();
         }
 
         /// <summary>
@@ -288,7 +289,7 @@ namespace ELRITRA.PoolingSystem
         }
 
         /// <summary>
-        /// Destroyed entries are not removed from activeObjects here.
+        /// Destroyed entries leave activeObjects.
         /// </summary>
         public static void DestroyActiveObjects()
         {
@@ -296,6 +297,7 @@ namespace ELRITRA.PoolingSystem
             {
                 Destroy(activeObjects[i]);
             }
+            activeObjects.Clear();
         }
     }
 }

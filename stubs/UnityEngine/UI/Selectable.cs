@@ -34,13 +34,15 @@ namespace UnityEngine.UI
         public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value); } }
         public float value { get => m_Value; set => Set(value); }
 
+        public void SetValueWithoutNotify(float input) => Set(input, false);
+
         // Clamps into minValue..maxValue; onValueChanged runs only when the value changes.
-        void Set(float v)
+        void Set(float v, bool notify = true)
         {
             v = v < m_MinValue ? m_MinValue : v > m_MaxValue ? m_MaxValue : v;
             if (v == m_Value) return;
             m_Value = v;
-            onValueChanged.Invoke(v);
+            if (notify) onValueChanged.Invoke(v);
         }
     }
 }
