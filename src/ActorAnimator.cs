@@ -142,7 +142,7 @@ public class ActorAnimator : ActorComponent
 
         // The hit point is the spot on the motor's collider nearest to the hit height above the
         // actor.
-        Vector3 bipedCapsuleclosestPoint = actor.motor.bean.ClosestPoint(transform.position + Vector3.up * hitHeight);
+        Vector3 bipedCapsuleClosestPoint = actor.motor.bean.ClosestPoint(transform.position + Vector3.up * hitHeight);
 
         // Damage goes only to the current takedown victim; with none set, nothing happens.
         actor.fighter.takedownVictim?.health.ApplyDamage(new DamageData
@@ -151,7 +151,7 @@ public class ActorAnimator : ActorComponent
             amount = actor.fighter.damage,
             direction = hitVector,
             hitBone = null,
-            point = bipedCapsuleclosestPoint,
+            point = bipedCapsuleClosestPoint,
             playReaction = false,
             isParryHit = true,
             attackData = attackData

@@ -698,11 +698,11 @@ public class ActorFighter : ActorComponent
         }
 
         var attackingUpper = transform.position.WithY(bone.transform.position.y);
-        var attakingLower = bone.transform.position;
+        var attackingLower = bone.transform.position;
         lastScanStart = attackingUpper;
-        lastScanEnd = attakingLower;
+        lastScanEnd = attackingLower;
         lastHit = Time.time;
-        int cnt = Physics.OverlapCapsuleNonAlloc(attackingUpper, attakingLower, hitScanRadiusMult, searchArray,
+        int cnt = Physics.OverlapCapsuleNonAlloc(attackingUpper, attackingLower, hitScanRadiusMult, searchArray,
             hitScanMask);
 
         if (cnt == 0)
@@ -710,7 +710,7 @@ public class ActorFighter : ActorComponent
             return;
         }
 
-        Debug.DrawLine(attackingUpper, attakingLower, Color.red, 1.0f);
+        Debug.DrawLine(attackingUpper, attackingLower, Color.red, 1.0f);
         var killed = new List<Actor>();
         for (int i = 0; i < cnt; i++)
         {

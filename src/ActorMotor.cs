@@ -30,7 +30,7 @@ public class ActorMotor : ActorComponent
     private Quaternion matchingRotation;
     private Quaternion matchingRotationStart;
 
-    public static Dictionary<CharacterController, CharacterController> ingorePairs = new Dictionary<CharacterController, CharacterController>();
+    public static Dictionary<CharacterController, CharacterController> ignorePairs = new Dictionary<CharacterController, CharacterController>();
 
     private void Awake()
     {
@@ -242,12 +242,12 @@ public class ActorMotor : ActorComponent
     {
         // Each controller can be in at most one pair; a second pair involving either controller is
         // ignored.
-        if (ingorePairs.ContainsKey(a.motor.bean) || ingorePairs.ContainsKey(b.motor.bean))
+        if (ignorePairs.ContainsKey(a.motor.bean) || ignorePairs.ContainsKey(b.motor.bean))
         {
             return;
         }
 
-        ingorePairs.Add(a.motor.bean, b.motor.bean);
+        ignorePairs.Add(a.motor.bean, b.motor.bean);
         Physics.IgnoreCollision(a.motor.bean, b.motor.bean);
     }
 
@@ -257,10 +257,10 @@ public class ActorMotor : ActorComponent
     /// </summary>
     public static void RemoveIgnorePair(Actor actor)
     {
-        if (ingorePairs.ContainsKey(actor.motor.bean))
+        if (ignorePairs.ContainsKey(actor.motor.bean))
         {
-            Physics.IgnoreCollision(actor.motor.bean, ingorePairs[actor.motor.bean], false);
-            ingorePairs.Remove(actor.motor.bean);
+            Physics.IgnoreCollision(actor.motor.bean, ignorePairs[actor.motor.bean], false);
+            ignorePairs.Remove(actor.motor.bean);
         }
     }
 

@@ -20,10 +20,10 @@ public class ColorSchemeManager : MonoBehaviour
         if (fallback == null) { fallback = ScriptableObject.CreateInstance<ColorScheme>(); }
     }
 
-    public static void ChangeScheme(ColorScheme newSceme)
+    public static void ChangeScheme(ColorScheme newScheme)
     {
         // Requires a live instance; subscribers are told after the switch.
-        instance.currentSceme = newSceme;
+        instance.currentSceme = newScheme;
         OnSchemeChanged?.Invoke();
     }
 }

@@ -71,7 +71,7 @@ public class FreeroamGM : GameModeBase
                 Actor instance = pooled.GetComponent<Actor>();
                 enemies.Add(instance);
                 instance.ChangeTeam(1);
-                instance.ChangeName("Enemy_" + enemiyCounter++);
+                instance.ChangeName("Enemy_" + enemyCounter++);
 
                 if (ClothingManager.instance.clothes.Count > 0) {
                     // j is chosen once as 1 or 2, because Range's int maximum is exclusive. Each

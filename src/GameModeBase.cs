@@ -33,7 +33,7 @@ public class GameModeBase : MonoBehaviour
     public static event Action<Team, int, int> OnTeamPlacementChanged;
     public static event Action<GameModeState> OnGameStateChange;
 
-    protected int enemiyCounter;
+    protected int enemyCounter;
 
     /// <summary>
     /// With no live mode, both multipliers read 1.

@@ -18,7 +18,7 @@ public class QuicksterAI : SimpleAI
     float lastDamageTime;
     int hitsReceived;
     bool burstActivated;
-    float hitVairationWeight;
+    float hitVariationWeight;
 
 
     private void Awake()
@@ -145,13 +145,13 @@ public class QuicksterAI : SimpleAI
     IEnumerator Attack()
     {
         // The weight is clamped first because the steps below can push it outside 0..1.
-        hitVairationWeight = Mathf.Clamp01(hitVairationWeight);
+        hitVariationWeight = Mathf.Clamp01(hitVariationWeight);
 
         // Each punch raises the chance of a kick next and each kick lowers it, so the two tend to
         // alternate.
-        if (Random.value > hitVairationWeight)
+        if (Random.value > hitVariationWeight)
         {
-            hitVairationWeight += hitVariationChangeRate;
+            hitVariationWeight += hitVariationChangeRate;
             // Input is held for one frame so it reads as a single click.
             actor.input.punchClick = true;
             yield return null;
@@ -159,7 +159,7 @@ public class QuicksterAI : SimpleAI
         }
         else
         {
-            hitVairationWeight -= hitVariationChangeRate;
+            hitVariationWeight -= hitVariationChangeRate;
             actor.input.kickClick = true;
             yield return null;
             actor.input.kickClick = false;

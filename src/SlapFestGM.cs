@@ -204,7 +204,7 @@ public class SlapFestGM : GameModeBase, IRoundTimer
 
             // Setup actor
             actor.ChangeTeam(1);
-            actor.ChangeName("Enemy_" + enemiyCounter++);
+            actor.ChangeName("Enemy_" + enemyCounter++);
 
             // Attach clothes
             if (ClothingManager.instance.clothes.Count > 0)

@@ -119,13 +119,13 @@ public class SurvivalGM : GameModeBase
             if (actors[i].health.currentHealth > 0) { continue; }
 
             // Get last time hit
-            float timeSinceLase = Time.time - actors[i].health.GetLastHitTime();
+            float timeSinceLastHit = Time.time - actors[i].health.GetLastHitTime();
 
             // Calculate distance from main camera
             float dist = (Camera.main.transform.position - actors[i].transform.position).sqrMagnitude;
 
             // Check if it passes criteria
-            if (timeSinceLase > 10f && !actors[i].isVisible && dist > 100f)
+            if (timeSinceLastHit > 10f && !actors[i].isVisible && dist > 100f)
             {
                 // Despawns only bodies dead for over 10s, off screen and farther than 10 units
                 // (squared distance 100).
@@ -168,7 +168,7 @@ public class SurvivalGM : GameModeBase
 
             // Setup actor
             actor.ChangeTeam(1);
-            actor.ChangeName("Enemy_" + enemiyCounter++);
+            actor.ChangeName("Enemy_" + enemyCounter++);
             actor.attributes = botsAttributs;
 
             // Attach clothes
