@@ -46,7 +46,7 @@ public class ActorFighter : ActorComponent
 
     private Coroutine stopFrameCor;
     public float frameStopTime = 0.1f;
-    [SpaceAttribute] public int comboStep;
+    [Space] public int comboStep;
     public int predictedNextMove;
     public BodyBone[] attackBone;
     [Range(1, 89)] public float frontAttackAngle = 60;
@@ -248,8 +248,6 @@ public class ActorFighter : ActorComponent
             currentState.normalizedTime * currentClip.length / victim.anim.animator.GetFloat("attackSpeed");
         float lengthRatio = currentClip.length / config.animationLength;
         float normOffset = startOffset / config.animationLength / lengthRatio;
-        var fade = Mathf.Clamp01(startOffset / config.animationLength);
-        var attackerMatch = Mathf.Clamp01(config.targetMatchTime - startOffset);
 
         StartTakeDownAttacker(point, rotation, config, startOffset, normOffset);
         // The receiver turns 180 degrees so the two actors face each other around the shared
@@ -679,9 +677,7 @@ public class ActorFighter : ActorComponent
         var attackData = (AttackData)animationEvent.objectReferenceParameter;
         var bone = GetAttackingBone(HumanBodyBones.RightHand);
         var forceVector = transform.forward;
-        var knockVector = transform.forward;
         var hitHeight = 1f;
-        var hitReach = 0f;
         if (attackData == null)
         {
             Debug.LogError("No attack data on attack animation '" + lastAttackNameEntered + "'");
@@ -689,12 +685,8 @@ public class ActorFighter : ActorComponent
         else
         {
             forceVector = transform.TransformVector(attackData.hitVector);
-            var force = attackData.hitForce;
-            knockVector = transform.TransformVector(attackData.hitDirection);
             hitHeight = attackData.hitHeight;
-            hitReach = attackData.hitReach;
             bone = GetAttackingBone(attackData.attackingBone);
-            var reaction = attackData.hitReaction;
         }
 
         var attackingUpper = transform.position.WithY(bone.transform.position.y);

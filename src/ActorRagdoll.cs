@@ -318,9 +318,7 @@ public class ActorRagdoll : ActorComponent
             // Forward is taken from head to shoulders and flipped when lying face down, so it
             // points the same way for both.
             var forwardDirection = (((skeleton[HumanBodyBones.LeftUpperArm].transform.position + skeleton[HumanBodyBones.RightUpperArm].transform.position) * 0.5f) - head.position).WithY(0).normalized * Mathf.Sign(upDirection.y);
-            var position = hips.position;
-
-            transform.position = position.WithY(position.y);
+            transform.position = hips.position;
             transform.forward = forwardDirection;
 
             // Keeps the hips in place after moving the root onto them.

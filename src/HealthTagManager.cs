@@ -28,7 +28,7 @@ public class HealthTagManager : MonoBehaviour
 	void Start()
 	{
 		// Read once at Start, so a later resolution change leaves tag positions on the old ratio.
-		aspectRatio = (float)Screen.width / (float)Screen.height;
+		aspectRatio = (float)Screen.width / Screen.height;
 	}
 
 	void OnDestroy()

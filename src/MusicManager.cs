@@ -74,7 +74,6 @@ public class MusicManager : MonoBehaviour
 
     void SpawnNewMusicPlayer(AudioClip music)
     {
-        Transform camera = Camera.main.transform;
         GameObject spawnedMusicPlayer = ObjectPooler.GetFromPool(musicPlayerPrefab, Vector3.zero, Quaternion.identity, transform);
         currentSource = spawnedMusicPlayer.GetComponent<AudioSource>();
         currentSource.clip = music;
